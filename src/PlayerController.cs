@@ -184,8 +184,8 @@ public class PlayerController : MonoBehaviour
 
     float ang = Vector3.Angle(_currentDir, _targetPos - _pos), res = 0f;
 
-    // The facing angle is bucketed from 0 (behind) to 4 (straight ahead). An angle of exactly 0
-    // falls through every range and also returns 0, the same as behind.
+    // The facing angle is bucketed from 0 (behind) to 4 (straight ahead), an angle of exactly 0
+    // included.
     if(ang > 130f && ang <= 180f)
       res = 0f;
     else if (ang > 90f && ang <= 130f)
@@ -194,7 +194,7 @@ public class PlayerController : MonoBehaviour
       res = 2f;
     else if (ang > 8f && ang <= 40f)
       res = 3f;
-    else if (ang > 0f && ang <= 8f)
+    else if (ang >= 0f && ang <= 8f)
       res = 4f;
 
     return res;
@@ -346,7 +346,8 @@ public class PlayerController : MonoBehaviour
   public bool PausePulse()
   {
     _sound.setPaused(_paused);
-    _pulseSfx.setPaused(_paused);
+    if (!object.Equals(_pulseSfx, null))
+      _pulseSfx.setPaused(_paused);
     return _scanned;
   }
 
@@ -560,6 +561,7 @@ public class PlayerController : MonoBehaviour
     if (moveDirection + rotationDirection + strafeDirection == 0f && _speed == 0f)
     {
       _rotationAmount = 0f;
+      _rotationLocked = false;
       _feet.stop(STOP_MODE.IMMEDIATE);
 
       return;

@@ -18,8 +18,8 @@ public static class SaveLoad
 	{
 		if (File.Exists(Application.persistentDataPath + "/savegame.tz"))
 		{
-			// Fills only save, not Game.current. If no file exists, save is left unchanged.
-			save = JsonUtility.FromJson<Game>(File.ReadAllText(Application.persistentDataPath + "/savegame.tz"));
+			// Fills save and Game.current. If no file exists, both are left unchanged.
+			Game.current = save = JsonUtility.FromJson<Game>(File.ReadAllText(Application.persistentDataPath + "/savegame.tz"));
 		}
 	}
 }

@@ -140,6 +140,7 @@ public class SoundObject : Event
             if (meetsRequirements())
             {
                 _interacted = true;
+                _interactedTime = Time.fixedTime;
                 // The conditional parameter is 1 only when _state equals the prerequisite count,
                 // e.g. 3 of 3; otherwise it is 0.
                 _sound.setParameterValue(_conditionalParameter, _state == _prerequisites.Count ? 1 : 0);
