@@ -513,11 +513,11 @@ public class PlayerController : MonoBehaviour
     // avoid spam
     _manager.PauseEvents(true);
 
+    yield return StartCoroutine(PulseInterface(0));
+
     _sound = RuntimeManager.CreateInstance(e);
 
     RuntimeManager.AttachInstanceToGameObject(_sound, transform, _body);
-
-    yield return StartCoroutine(PulseInterface(0));
 
     _sound.start();
     _sound.release();
