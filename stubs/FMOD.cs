@@ -83,9 +83,8 @@ namespace FMOD.Studio
         internal static readonly List<EventInstance> playing = new List<EventInstance>();
 
         public readonly string path;
-        public ATTRIBUTES_3D attributes;
-        public bool paused { get; private set; }
-        public bool released { get; private set; }
+        ATTRIBUTES_3D attributes;
+        bool paused;
         readonly List<string> names = new List<string>();
         readonly List<float> values = new List<float>();
         PLAYBACK_STATE state = PLAYBACK_STATE.STOPPED;
@@ -126,11 +125,7 @@ namespace FMOD.Studio
         }
 
         /// <summary>A released event still plays to its end.</summary>
-        public RESULT release()
-        {
-            released = true;
-            return RESULT.OK;
-        }
+        public RESULT release() => RESULT.OK;
 
         /// <summary>A paused event's clock holds until it resumes.</summary>
         public RESULT setPaused(bool pause)
