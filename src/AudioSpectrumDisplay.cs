@@ -7,6 +7,7 @@ using UnityEngine;
 public class AudioSpectrumDisplay : MonoBehaviour 
 {
     private FMOD.DSP _dsp;
+    private FMOD.DSP_READCALLBACK _readCallback;                     // Kept here so the callback the DSP calls is not collected.
     private FMOD.ChannelGroup _channelGroup;
     private LineRenderer _lineRenderer;                              // Line renderer component that will be used to display the waveform.
     private Vector3 _pos;
@@ -30,7 +31,7 @@ public class AudioSpectrumDisplay : MonoBehaviour
             _lineRenderer.startWidth = _lineRenderer.endWidth = HEIGHT;
 
             FMOD.DSP_DESCRIPTION __dspdesc = new FMOD.DSP_DESCRIPTION();
-            __dspdesc.read = DSPReadCallback;
+            __dspdesc.read = _readCallback = DSPReadCallback;
             FMODUnity.RuntimeManager.LowlevelSystem.createDSP(ref __dspdesc, ref _dsp);
             _dsp.setParameterInt((int)FMOD.DSP_FFT.WINDOWTYPE,  (int)FMOD.DSP_FFT_WINDOW.HAMMING);            //        Hamming window.Most common window function.Greatly reduced spectral ringing.
             // The window is twice the screen width, e.g. 1920 px gives 3840.
@@ -51,5 +52,11 @@ public class AudioSpectrumDisplay : MonoBehaviour
     // Update is called once per frame
     void Update () 
     {
+    }
+
+    void OnDestroy()
+    {
+        _channelGroup.removeDSP(_dsp);
+        _dsp.release();
     }
 }

@@ -32,17 +32,6 @@ public class Cutscene : Event
 		}
     }
 
-    /// <summary>
-    /// Leaves empty lists behind. A re-enabled cutscene then meets its requirements, since 0 == 0.
-    /// </summary>
-    void OnDisable()
-    { 
-        _effects.Clear();
-        _prerequisites.Clear();
-        _event = "";
-        _hint = "";
-    }
-
     void OnDestroy()
     {
         _effects.Clear();

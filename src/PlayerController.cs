@@ -338,7 +338,8 @@ public class PlayerController : MonoBehaviour
   {
     _sound.stop(STOP_MODE.IMMEDIATE);
     _pulseObjects.Clear();
-    StopCoroutine(ProcessPulse());
+    StopCoroutine("ProcessPulse");
+    _manager.PauseEvents(_paused);
 
     _scanned = false;
   }
@@ -502,11 +503,13 @@ public class PlayerController : MonoBehaviour
     string[] tags = { "Objects", "Walls" };
 
     RaycastHit hit;
-    Physics.BoxCast(transform.position, new Vector3(.4f, 2f, .5f), transform.forward, out hit, Quaternion.identity, 10f, LayerMask.GetMask(tags));
+    if (!Physics.BoxCast(transform.position, new Vector3(.4f, 2f, .5f), transform.forward, out hit, Quaternion.identity, 10f, LayerMask.GetMask(tags)))
+      yield break;
 
     print("Box " + hit.collider.name);
 
-    string e = hit.collider.GetComponentInChildren<SoundObject>()._nameEvent;
+    SoundObject named = hit.collider.GetComponentInChildren<SoundObject>();
+    string e = named == null ? null : named._nameEvent;
     if (string.IsNullOrEmpty(e))
       yield break;
 
@@ -542,7 +545,6 @@ public class PlayerController : MonoBehaviour
     if (string.IsNullOrEmpty(hint))
     {
       _error.start();
-      _error.release();
       return;
     }
 
@@ -558,7 +560,7 @@ public class PlayerController : MonoBehaviour
     //Movement, Left, Right controllers, Down for backward
     float moveDirection = Input.GetAxisRaw("Vertical"), rotationDirection = Input.GetAxisRaw("Rotation"), strafeDirection = Input.GetAxisRaw("Horizontal");
 
-    if (moveDirection + rotationDirection + strafeDirection == 0f && _speed == 0f)
+    if (moveDirection == 0f && rotationDirection == 0f && strafeDirection == 0f && _speed == 0f)
     {
       _rotationAmount = 0f;
       _rotationLocked = false;
@@ -762,11 +764,13 @@ public class PlayerController : MonoBehaviour
     _feet.stop(STOP_MODE.IMMEDIATE);
     _error.stop(STOP_MODE.IMMEDIATE);
     _breathing.stop(STOP_MODE.IMMEDIATE);
+    _rotationBlock.stop(STOP_MODE.IMMEDIATE);
 
     _sound.release();
     _feet.release();
     _error.release();
     _breathing.release();
+    _rotationBlock.release();
 
     print("Destroyed Player");
     // An uncreated background event ends teardown here, so StopPulse then only runs once music has
@@ -805,5 +809,6 @@ public class PlayerController : MonoBehaviour
     print("<color=yellow>Reset room</color>");
 
     _room = null;
+    _narrativeLoopTime = -1f;
   }
 }

@@ -53,6 +53,7 @@ public class SoundObject : Event
         RuntimeManager.AttachInstanceToGameObject(_sound, transform);
         _sound.getParameterCount(out int arrayLength);
         _paramsValue = new float[arrayLength];
+        _sound.release();
         _lastPlayed = -1;
     }
 
@@ -78,8 +79,8 @@ public class SoundObject : Event
     {
         _started = false;
         if (_sound == null) return;
-        // Saves the current parameter values before stopping, because releaseAllInstances discards
-        // the instance and OnEnable creates a new one.
+        // Saves the current parameter values before stopping, because release discards the
+        // instance and OnEnable creates a new one.
         var arrayLength = _paramsValue.GetLength(0);
         float finalValue;
         for (var i = 0; i < arrayLength; i++)
@@ -88,9 +89,7 @@ public class SoundObject : Event
         }
 
         _sound.stop(STOP_MODE.IMMEDIATE);
-        // Releases every instance of this event description, not only this object's, so other
-        // objects using the same event also lose theirs.
-        _eventDescription.releaseAllInstances();
+        _sound.release();
     }
 
     private void OnDestroy()
@@ -98,7 +97,7 @@ public class SoundObject : Event
         _started = false;
         if (_sound == null) return;
         _sound.stop(STOP_MODE.IMMEDIATE);
-        _eventDescription.releaseAllInstances();
+        _sound.release();
     }
 
     private void FixedUpdate()

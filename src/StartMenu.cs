@@ -179,4 +179,9 @@ public class StartMenu : MonoBehaviour
         _sound.stop(STOP_MODE.IMMEDIATE);
         _sound.release();
     }
+
+    void OnDestroy()
+    {
+        _thanks.release();
+    }
 }

@@ -38,6 +38,9 @@ namespace FMOD
             intParameters[index] = value;
             return RESULT.OK;
         }
+
+        /// <summary>Nothing native to free here.</summary>
+        public RESULT release() => RESULT.OK;
     }
 
     public class ChannelGroup
@@ -51,6 +54,8 @@ namespace FMOD
             else dsps.Insert(index, dsp);
             return RESULT.OK;
         }
+
+        public RESULT removeDSP(DSP dsp) => dsps.Remove(dsp) ? RESULT.OK : RESULT.ERR_INVALID_PARAM;
     }
 
     public class System
@@ -186,22 +191,12 @@ namespace FMOD.Studio
     public class EventDescription
     {
         readonly string path;
-        readonly List<EventInstance> instances = new List<EventInstance>();
 
         internal EventDescription(string path) => this.path = path;
 
         public RESULT createInstance(out EventInstance instance)
         {
             instance = new EventInstance(path);
-            instances.Add(instance);
-            return RESULT.OK;
-        }
-
-        /// <summary>Stops and discards every instance of this event.</summary>
-        public RESULT releaseAllInstances()
-        {
-            foreach (var i in instances) { i.stop(STOP_MODE.IMMEDIATE); i.release(); }
-            instances.Clear();
             return RESULT.OK;
         }
     }

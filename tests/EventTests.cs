@@ -104,6 +104,14 @@ public class EventTests : Play
         Assert.False(door.activeSelf);
         Effect(TOOGLE_ROOM, "Door");
         Assert.True(door.activeSelf);
+        var twin = new GameObject("Twin");
+        twin.SetActive(false);
+        twin.AddComponent<SoundObject>()._event = "event:/objects/desk";
+        twin.SetActive(true);
+        Get<SoundObject>("Desk").PlaySound();
+        int stops = Count("[FMOD] stop event:/objects/desk");
+        Effect(DEACTIVATE_ROOM, "Twin");
+        Assert.Equal(stops + 1, Count("[FMOD] stop event:/objects/desk"));
     }
 
     [Fact]
@@ -119,6 +127,8 @@ public class EventTests : Play
         int started = Count("Started new bg event:/bg/bedroom");
         Run("wait 3");
         Assert.Equal(started, Count("Started new bg event:/bg/bedroom"));
+        Run("wait 14");
+        Assert.DoesNotContain(Lines, l => l.Contains("Exception"));
     }
 
     [Fact]
@@ -146,7 +156,7 @@ public class EventTests : Play
     }
 
     [Fact]
-    public void EventListsStayIndexAlignedAndADisabledCutsceneEmptiesThem()
+    public void EventListsStayIndexAlignedAndADisabledCutsceneKeepsThem()
     {
         var events = new GameObject("Events");
         var plain = events.AddComponent<Event>();
@@ -171,8 +181,9 @@ public class EventTests : Play
         Assert.Equal(new[] { "7|DISTANCE", "kept|0|0|0|DISTANCE", "event:/interaction", "kept|0|(0.00, 0.00, 0.00)|POSITION_CHANGE" }, Lines[..4]);
         cutscene._event = cutscene._hint = "event:/cutscene";
         events.SetActive(false);
-        Assert.Empty(cutscene._prerequisites);
-        Assert.Empty(cutscene._effects);
-        Assert.Equal(("", ""), (cutscene._event, cutscene._hint));
+        events.SetActive(true);
+        Assert.Single(cutscene._prerequisites);
+        Assert.Single(cutscene._effects);
+        Assert.Equal(("event:/cutscene", "event:/cutscene"), (cutscene._event, cutscene._hint));
     }
 }

@@ -123,5 +123,7 @@ public class MenuAndControlTests : Play
         var state = new FMOD.DSP_STATE();
         dsp.description.read(ref state, System.IntPtr.Zero, System.IntPtr.Zero, 512, 2, ref channels);
         Assert.Equal(2, channels);
+        Run("press Return", "wait 0.1");
+        Assert.Empty(master.dsps);
     }
 }

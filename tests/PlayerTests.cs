@@ -38,6 +38,9 @@ public class PlayerTests : Play
         Run("hold Horizontal", "wait 0.5", "release Horizontal", "hold Rotation", "wait 1");
         Assert.InRange(PlayerAt.x, 0.45f, 0.55f);
         Assert.InRange(Vector3.Angle(Vector3.forward, Find("Player").transform.forward), 49f, 51f);
+        var still = PlayerAt;
+        Run("release Rotation", "wait 0.1", "hold Vertical", "hold Rotation -1", "wait 0.5");
+        Assert.NotEqual(still, PlayerAt);
     }
 
     [Fact]

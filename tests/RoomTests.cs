@@ -59,10 +59,13 @@ public class RoomTests : Play
     public void PulseOrDebugCStopsAScan(string key)
     {
         Level();
-        Run("press Pulse", "wait 3", "press " + key, "wait 6");
+        Run("press Pulse", "wait 3", "press " + key, "wait 2");
         Assert.Contains("[FMOD] start event:/names/desk", Lines);
         Assert.DoesNotContain("[FMOD] start event:/scan/door", Lines);
-        Assert.Contains("Leaving pulse", Lines);
+        Assert.DoesNotContain("Leaving pulse", Lines);
+        Assert.Equal("[FMOD] bus:/All resumed", Last("[FMOD] bus:/All"));
+        Run("press Pulse", "wait 0.1");
+        Assert.Equal(2, Count("Entering pulse"));
     }
 
     [Fact]
