@@ -143,8 +143,8 @@ public class PlayerController : MonoBehaviour
           _music.release();
 
         _music = RuntimeManager.CreateInstance(_room._event);
-        _music.setParameterValue(_room._conditionalParameter, (float)_room.getState());
-        _music.setParameterValue("cutscene", (float)_room.getRoom());
+        _music.setParameterValue(_room._conditionalParameter, _room.getState());
+        _music.setParameterValue("cutscene", _room.getRoom());
         _music.set3DAttributes(transform.To3DAttributes());
         _music.start();
 
@@ -431,7 +431,7 @@ public class PlayerController : MonoBehaviour
       }
 
       _pulseSfx = RuntimeManager.CreateInstance(_pulseInfo._sfx);
-      _pulseSfx.set3DAttributes((_pulseInfo.transform).To3DAttributes());
+      _pulseSfx.set3DAttributes(_pulseInfo.transform.To3DAttributes());
       // While paused, the object has already been removed from the list and its sfx instance is
       // left unstarted, so that object is skipped.
       if (_paused) continue;
@@ -658,7 +658,7 @@ public class PlayerController : MonoBehaviour
     // Floor contacts only set the footstep terrain and never trigger narration or a bump.
     if (_floor != null)
     {
-      _feet.setParameterValue("terrain", (float)_floor._value);
+      _feet.setParameterValue("terrain", _floor._value);
       return;
     }
 
