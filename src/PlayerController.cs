@@ -166,14 +166,14 @@ public class PlayerController : MonoBehaviour
 
   private void DirectiveMusicHelper()
   {
-    float _ang = AngleToGoal();
+    float angDir = AngleToGoal();
 
     // The proximity parameter is only fed while facing the goal within 8 degrees. Example: at 6
     // units it is 1, at 32 units 0, and beyond 32 it goes negative, since nothing clamps it here.
-    if (_ang == 4f)
+    if (angDir == 4f)
       _music.setParameterValue("proxObjective", 1f - (Vector3.Distance(_pos, _targetPos) - 6f) / 26f);
 
-    _music.setParameterValue("angDir", _ang);
+    _music.setParameterValue("angDir", angDir);
   }
 
   private float AngleToGoal()
